@@ -34,7 +34,7 @@ namespace BulPlayer
         public static List<Channel> GetChannelsFromUrl(string url)
         {
             List<Channel> result = new List<Channel>();
-            var jarray = GetJson(url) as JArray;
+            var jarray = (GetJson(url) as JObject)?["channels"] as JArray;
 
             if (jarray == null) return result;
 
@@ -64,6 +64,15 @@ namespace BulPlayer
         }
 
         public static UrlDbHelper DbHelper = new UrlDbHelper();
+
+        /// <summary>
+        /// Milliseconds as hours, minutes and seconds: 3723000 gives "01:02:03".
+        /// </summary>
+        public static string MsToDuration(int ms)
+        {
+            TimeSpan t = TimeSpan.FromMilliseconds(ms);
+            return string.Format("{0:00}:{1:00}:{2:00}", (int)t.TotalHours, t.Minutes, t.Seconds);
+        }
 
         public static bool CheckLicense() 
         {

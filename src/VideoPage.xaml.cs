@@ -1,5 +1,6 @@
 using BulPlayer.Admob;
 using LibVLCSharp.Shared;
+using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
@@ -71,6 +72,18 @@ namespace BulPlayer
             }
 
             AutoHide();
+
+            // Unlicensed users are interrupted by the subscription popup every 60 ticks.
+            if (!Global.CheckLicense() && ++checkPaymentCount % 60 == 0)
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    CheckoutPage checkoutPage = new CheckoutPage();
+                    checkoutPage.Appearing += CheckoutPage_Appearing;
+                    checkoutPage.Disappearing += CheckoutPage_Disappearing;
+                    Navigation.PushPopupAsync(checkoutPage);
+                });
+            }
         }
         private void ShowAds()
         {
@@ -129,12 +142,12 @@ namespace BulPlayer
             ShowAds();
 
             _libVLC = new LibVLC();
-            _media = new Media(_libVLC, MediaUrl, Media.FromType.FromLocation);
+            _media = new Media(_libVLC, MediaUrl, FromType.FromLocation);
 
             if (Device.RuntimePlatform == Device.Android)
             {
                 MediaConfiguration config = new MediaConfiguration();
-                config.EnableHardwareDecoding();
+                config.EnableHardwareDecoding = true;
                 _media.AddOption(config);
             }
 
@@ -159,6 +172,14 @@ namespace BulPlayer
         }
         private void PlayAndPause(object sender, EventArgs e)
         {
+            if (MediaPlayer.IsPlaying)
+            {
+                MediaPlayer.Pause();
+            }
+            else
+            {
+                MediaPlayer.Play();
+            }
         }
 
         private void PanGestureRecognizer_PanUpdated(object sender, PanUpdatedEventArgs e)

@@ -1,0 +1,26 @@
+using BulPlayer.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BulPlayer
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ChannelPage : ContentPage
+    {
+        /// <summary>
+        /// Lists the channels of the JSON playlist at url; an unreadable playlist lists none.
+        /// </summary>
+        public ChannelPage(string url, string title)
+        {
+            InitializeComponent();
+            PlaylistTitle.Text = title;
+            lvChannel.ItemsSource = Global.GetChannelsFromUrl(url);
+        }
+
+        private void LvChannel_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            Channel channel = e.Item as Channel;
+            Navigation.PushAsync(new VideoPage(channel.Uri, channel.Title));
+        }
+    }
+}
