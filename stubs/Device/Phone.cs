@@ -95,7 +95,7 @@ namespace StandInDevice
             catch (Exception e) when (e is IndexOutOfRangeException || e is ArgumentException || e is FormatException
                 || e is InvalidCastException || e is NullReferenceException || e is InvalidOperationException)
             {
-                Console.WriteLine("Can't do \"" + command + "\": " + e.Message);
+                Console.Error.WriteLine("Can't do \"" + command + "\": " + e.Message);
             }
             return Settle();
         }
@@ -173,7 +173,7 @@ namespace StandInDevice
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("The app threw: " + e);
+                    Console.Error.WriteLine("The app threw: " + e);
                 }
             }
         }

@@ -58,13 +58,16 @@ namespace StandInDevice
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
     }
 
+    /// <summary>
+    /// A text screen shows no frames between two, so animations are off and end at once.
+    /// </summary>
     class PhoneTicker : Ticker
     {
-        Timer _timer;
+        public override bool SystemEnabled => false;
 
-        protected override void EnableTimer() => _timer = new Timer(_ => Phone.Post(() => SendSignals(-1)), null, 16, 16);
+        protected override void EnableTimer() { }
 
-        protected override void DisableTimer() => _timer?.Dispose();
+        protected override void DisableTimer() { }
     }
 
     class SystemResources : ISystemResourcesProvider
