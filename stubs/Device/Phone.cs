@@ -92,8 +92,7 @@ namespace StandInDevice
                         break;
                 }
             }
-            catch (Exception e) when (e is IndexOutOfRangeException || e is ArgumentException || e is FormatException
-                || e is InvalidCastException || e is NullReferenceException || e is InvalidOperationException)
+            catch (Exception e)
             {
                 Console.Error.WriteLine("Can't do \"" + command + "\": " + e.Message);
             }
