@@ -5,6 +5,7 @@ using System.Net.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Linq;
+using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -74,7 +75,7 @@ namespace BulPlayer
 
                 if (type == "json")
                 {
-                    var response = Global.GetJson(url) as JObject;
+                    var response = await Task.Run(() => Global.GetJson(url)) as JObject;
 
                     // Also null when the JSON is not an object. This path returns early, so it
                     // hides the overlay itself.

@@ -1,4 +1,5 @@
 using BulPlayer.Models;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -8,13 +9,19 @@ namespace BulPlayer
     public partial class ChannelPage : ContentPage
     {
         /// <summary>
-        /// Lists the channels of the JSON playlist at url; an unreadable playlist lists none.
+        /// Lists the channels of the JSON playlist at url once they are fetched off the main thread;
+        /// an unreadable playlist lists none.
         /// </summary>
         public ChannelPage(string url, string title)
         {
             InitializeComponent();
             PlaylistTitle.Text = title;
-            lvChannel.ItemsSource = Global.GetChannelsFromUrl(url);
+            LoadChannels(url);
+        }
+
+        private async void LoadChannels(string url)
+        {
+            lvChannel.ItemsSource = await Task.Run(() => Global.GetChannelsFromUrl(url));
         }
 
         private void LvChannel_ItemTapped(object sender, ItemTappedEventArgs e)

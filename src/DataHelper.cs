@@ -208,7 +208,7 @@ namespace BulPlayer
                 {
                     var search = db.Table<Playlist>().Where(i => i.BaseUrl == tvgurl && i.Type == type);
                     playlist = search.FirstOrDefault();
-                    Success = db.Delete(playlist) > 0 || db.Table<Playlist>()
+                    Success = (playlist != null && db.Delete(playlist) > 0) || db.Table<Playlist>()
                         .Where(p => p.BaseUrl == tvgurl && p.Type == type).ToList().Count() == 0;
 
                     if (type == "json")

@@ -15,7 +15,7 @@ namespace BulPlayer
         public static object GetJson(string url)
         {
             object result = null;
-            var client = new HttpClient();
+            using (var client = new HttpClient())
             try
             {
                 var response = client.GetAsync(url).Result;

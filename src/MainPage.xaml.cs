@@ -22,10 +22,11 @@ namespace BulPlayer
         {
             InitializeComponent();
             Global.Home = this;
-            // The first load runs on a Task.Factory task, not in the constructor itself.
+            // The first load is handed from a Task.Factory task to the main thread, which owns the
+            // controls, so it runs after the constructor rather than in it.
             Task.Factory.StartNew(() =>
             {
-                RefreshPlaylist();
+                Device.BeginInvokeOnMainThread(RefreshPlaylist);
             });
         }
 

@@ -20,6 +20,7 @@ namespace BulPlayer
         Timer timer;
         int tick;
         int checkPaymentCount;
+        int panStartVolume;
 
         bool _castActive = false;
         public VideoPage(string mediaUrl, string title = "")
@@ -64,14 +65,14 @@ namespace BulPlayer
             // until the clock advances.
             if (videoView.MediaPlayer.State == VLCState.Buffering || videoView.MediaPlayer.Time <= 0)
             {
-                LoadingIndicator.IsRunning = true;
+                Device.BeginInvokeOnMainThread(() => LoadingIndicator.IsRunning = true);
             }
             else
             {
-                LoadingIndicator.IsRunning = false;
+                Device.BeginInvokeOnMainThread(() => LoadingIndicator.IsRunning = false);
             }
 
-            AutoHide();
+            Device.BeginInvokeOnMainThread(AutoHide);
 
             // Unlicensed users are interrupted by the subscription popup every 60 ticks.
             if (!Global.CheckLicense() && ++checkPaymentCount % 60 == 0)
@@ -163,6 +164,12 @@ namespace BulPlayer
             base.OnDisappearing();
             timer.Stop();
             videoView.MediaPlayer.Stop();
+            // OnAppearing creates a new LibVLC, Media and MediaPlayer each time, so these are
+            // released here.
+            videoView.MediaPlayer = null;
+            _mediaPlayer.Dispose();
+            _media.Dispose();
+            _libVLC.Dispose();
         }
         private void ActionSignal(object sender, EventArgs e)
         {
@@ -187,16 +194,21 @@ namespace BulPlayer
             var x = e.TotalX;
             var y = e.TotalY;
 
+            if (e.StatusType == GestureStatus.Started)
+            {
+                panStartVolume = videoView.MediaPlayer.Volume;
+            }
+
             // Only a mostly vertical pan counts as a volume swipe.
             if (Math.Abs(y) > Math.Abs(x))
             {
                 tick = 0;
                 ShowVolumnLayer(true);
-                // TotalY is measured from where the pan began, and each 50 units of drag moves the
-                // volume by 1. Dragging up gives a negative y, so 150 units up turns a volume of
-                // 40 into 43. The int cast truncates, so drags shorter than 50 units change
-                // nothing.
-                var vol = (int)(-y / 50) + videoView.MediaPlayer.Volume;
+                // TotalY is measured from where the pan began, so it is added to the volume the pan
+                // began with, and each 50 units of drag moves the volume by 1. Dragging up gives a
+                // negative y, so 150 units up turns a volume of 40 into 43. The int cast truncates,
+                // so drags shorter than 50 units change nothing.
+                var vol = (int)(-y / 50) + panStartVolume;
                 // Clamped to 0..100, whatever the drag length.
                 vol = vol >= 100 ? 100 : vol;
                 vol = vol <= 0 ? 0 : vol;

@@ -120,8 +120,13 @@ namespace StandInDevice
                     break;
                 case "pan":
                     IPanGestureController pan = ((View)target).GestureRecognizers.OfType<PanGestureRecognizer>().First();
+                    double x = double.Parse(words[2], CultureInfo.InvariantCulture), y = double.Parse(words[3], CultureInfo.InvariantCulture);
                     pan.SendPanStarted(target, 1);
-                    pan.SendPan(target, double.Parse(words[2], CultureInfo.InvariantCulture), double.Parse(words[3], CultureInfo.InvariantCulture), 1);
+                    // As a moving finger does, the pan reports its total so far three times.
+                    for (int step = 1; step <= 3; step++)
+                    {
+                        pan.SendPan(target, x * step / 3, y * step / 3, 1);
+                    }
                     pan.SendPanCompleted(target, 1);
                     break;
                 case "row":

@@ -46,8 +46,9 @@ namespace BulPlayer.Tests
             Assert.Contains("row 1: stream / live / " + Url("/live"), Run("tap 2"));
 
             Run("tap 3");
-            Run("type 1 " + Url("/list.json"));
-            Assert.Contains("row 2: json / News / " + Url("/list.json"), Run("tap 2"));
+            Run("type 1 " + Url("/slow/list.json"));
+            Assert.Contains("Spinner: running", Run("tap 2"));
+            Assert.Contains("row 2: json / News / " + Url("/slow/list.json"), WaitFor("row 2:"));
         }
 
         [Fact]
@@ -60,7 +61,8 @@ namespace BulPlayer.Tests
             foreach (string path in new[] { "/array.json", "/missing.json" })
             {
                 Run("type 1 " + Url(path));
-                Assert.Contains("Can not find playlist. [OK]", Run("tap 2"));
+                Run("tap 2");
+                Assert.Contains("Can not find playlist. [OK]", WaitFor("Can not find playlist."));
                 Assert.StartsWith("== AddUrlPage", Run("answer OK"));
             }
 
@@ -73,10 +75,11 @@ namespace BulPlayer.Tests
         [Fact]
         public void OpenSourceShowsChannelsOrPlays()
         {
-            Start((Url("/list.json"), "json", "News"), (Url("/empty.json"), "json", "Empty"), (Url("/movies/clip.wav"), "wav", "clip.wav"));
+            Start((Url("/slow/list.json"), "json", "News"), (Url("/empty.json"), "json", "Empty"), (Url("/movies/clip.wav"), "wav", "clip.wav"));
             string screen = Run("row 2 0");
             Assert.StartsWith("== ChannelPage", screen);
-            Assert.Contains("row 0: One", screen);
+            Assert.DoesNotContain("row 0", screen);
+            Assert.Contains("row 0: One", WaitFor("row 0: One"));
 
             screen = Run("row 1 0");
             Assert.StartsWith("== VideoPage", screen);
@@ -119,8 +122,10 @@ namespace BulPlayer.Tests
             Assert.Equal(VLCState.Stopped, video.MediaPlayer.State);
             Assert.Contains("Video: Playing", Run("back"));
 
+            MediaPlayer player = video.MediaPlayer;
             Assert.StartsWith("== MainPage", Run("back"));
-            Assert.Equal(VLCState.Stopped, video.MediaPlayer.State);
+            Assert.Null(video.MediaPlayer);
+            Assert.Equal(IntPtr.Zero, player.NativeReference);
         }
 
         [Fact]

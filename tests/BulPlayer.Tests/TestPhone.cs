@@ -14,7 +14,8 @@ namespace BulPlayer.Tests
 {
     /// <summary>
     /// The stand-in phone with the app's data in a folder of its own, what the app prints, and an
-    /// HTTP server on 127.0.0.1 that serves the playlists and a two-minute silent WAV file.
+    /// HTTP server on 127.0.0.1 that serves the playlists and a two-minute silent WAV file, under
+    /// /slow/ two seconds late.
     /// </summary>
     static class TestPhone
     {
@@ -46,7 +47,13 @@ namespace BulPlayer.Tests
                 while (true)
                 {
                     HttpListenerContext context = await server.GetContextAsync();
-                    if (Files.TryGetValue(context.Request.Url.AbsolutePath, out byte[] body))
+                    string path = context.Request.Url.AbsolutePath;
+                    if (path.StartsWith("/slow/"))
+                    {
+                        await Task.Delay(2000);
+                        path = path.Substring(5);
+                    }
+                    if (Files.TryGetValue(path, out byte[] body))
                     {
                         context.Response.ContentLength64 = body.Length;
                         _ = context.Response.OutputStream.WriteAsync(body, 0, body.Length).ContinueWith(t => context.Response.Close());
