@@ -102,7 +102,7 @@ namespace BulPlayer.Tests
                 store.AddPlaylist(row.Url, row.Type, row.Title);
             }
             Printed();
-            // The home page loads its list in the background.
+            // The home page posts its first load from a task, so it may land after the first screen.
             string loaded = rows.Length == 0 ? "You have no media source." : "row " + (rows.Length - 1) + ":";
             string screen = Phone.Start();
             return screen.Contains(loaded) ? screen : WaitFor(loaded);
