@@ -45,7 +45,7 @@ namespace BulPlayer
         /// Counts playable single_link rows and sums their Duration. For example, 3 rows give "3
         /// Media:" followed by MsToDuration of the summed milliseconds.
         /// </summary>
-        public string GetFavoriteDual()
+        public string GetFavoriteHeader()
         {
             string response = "";
             try

@@ -42,7 +42,7 @@ namespace BulPlayer.Tests
 
             Assert.Equal(new[] { "http://x/old.json", "http://x/new.mp4" }, store.GetAllPlaylist().Select(p => p.BaseUrl));
             Assert.Equal("http://x/fav", Assert.Single(store.GetFavoriteOnly()).BaseUrl);
-            Assert.Equal("2 Media: 01:02:03", store.GetFavoriteDual());
+            Assert.Equal("2 Media: 01:02:03", store.GetFavoriteHeader());
         }
 
         [Fact]
