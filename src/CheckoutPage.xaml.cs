@@ -15,7 +15,7 @@ namespace BulPlayer
             InitializeComponent();
         }
 
-        private async void Button_Clicked(object sender, EventArgs e)
+        private async void CheckoutButton_Clicked(object sender, EventArgs e)
         {
             // Checkout button
             var result = await CrossPayPalManager.Current.Buy(new PayPalItem("Purchase BUL Player", 1M, "EUR"),0);
